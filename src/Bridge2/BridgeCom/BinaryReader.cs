@@ -1,0 +1,49 @@
+namespace lorrevia.com.Bridge.Common
+{
+    public class BinaryReader : DisposeBase
+    {
+        //*** フィールド ***
+
+        private System.IO.FileStream m_FileStream;
+
+        //*** プロパティ ***
+
+        public string FilePath { get; private set; }
+        public byte[] Binary { get; private set; }
+
+        public long FileLength
+        {
+            get { return this.m_FileStream.Length; }
+        }
+
+        //*** コンストラクタ ***
+
+        public BinaryReader(string inFilePath, System.IO.FileShare inFileShare)
+        {
+            this.AddRelease(doRelease);
+
+            this.FilePath = inFilePath;
+            this.m_FileStream = new System.IO.FileStream(inFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, inFileShare);
+        }
+        private void doRelease()
+        {
+            if (this.m_FileStream != null)
+            {
+                this.m_FileStream.Dispose();
+            }
+        }
+
+        //*** メソッド ***
+
+        public bool Read(int inLength)
+        {
+            byte[] B = new byte[inLength];
+            if (this.m_FileStream.ReadAtLeast(B, inLength, false) < inLength)
+            {
+                return false;
+            }
+            this.Binary = B;
+            return true;
+        }
+    }
+}
