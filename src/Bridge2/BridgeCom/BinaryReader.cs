@@ -4,7 +4,7 @@ namespace lorrevia.com.Bridge.Common
     {
         //*** フィールド ***
 
-        private System.IO.FileStream m_FileStream;
+        private readonly System.IO.FileStream m_FileStream;
 
         //*** プロパティ ***
 
@@ -20,17 +20,9 @@ namespace lorrevia.com.Bridge.Common
 
         public BinaryReader(string inFilePath, System.IO.FileShare inFileShare)
         {
-            this.AddRelease(doRelease);
-
             this.FilePath = inFilePath;
             this.m_FileStream = new System.IO.FileStream(inFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, inFileShare);
-        }
-        private void doRelease()
-        {
-            if (this.m_FileStream != null)
-            {
-                this.m_FileStream.Dispose();
-            }
+            this.AddRelease(this.m_FileStream.Dispose);
         }
 
         //*** メソッド ***

@@ -4,22 +4,14 @@ namespace lorrevia.com.Bridge.Common
     {
         //*** フィールド ***
 
-        private System.IO.FileStream m_FileStream;
+        private readonly System.IO.FileStream m_FileStream;
 
         //*** コンストラクタ ***
 
         public BinaryWriter(string inFilePath, System.IO.FileShare inFileShare, System.IO.FileMode inFileMode)
         {
-            this.AddRelease(doRelease);
-
             this.m_FileStream = new System.IO.FileStream(inFilePath, inFileMode, System.IO.FileAccess.Write, inFileShare);
-        }
-        private void doRelease()
-        {
-            if (this.m_FileStream != null)
-            {
-                this.m_FileStream.Dispose();
-            }
+            this.AddRelease(this.m_FileStream.Dispose);
         }
 
         //*** メソッド ***
