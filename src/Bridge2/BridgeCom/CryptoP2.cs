@@ -12,19 +12,16 @@ namespace lorrevia.com.Bridge.Common
         //*** フィールド ***
 
         private readonly byte[] m_Key;
-        private readonly byte[] m_IV;
         private readonly System.Security.Cryptography.PaddingMode m_PaddingMode;
 
         //*** コンストラクタ ***
 
-        // 鍵とIVは鍵文字列のみから求める(同じ鍵文字列を持つ側で復号できる)
+        // 鍵は鍵文字列のみから求める(同じ鍵文字列を持つ側で復号できる)。IVは暗号化ごとの乱数で、暗号文の先頭16バイトに置く
         public CryptoP2(string inKey, PaddingCode inPaddingCode)
         {
             byte[] H = System.Security.Cryptography.SHA384.HashData(ConvertMethod.String2UTF8Byte(inKey));
             this.m_Key = new byte[32];
-            this.m_IV = new byte[16];
             System.Array.Copy(H, 0, this.m_Key, 0, 32);
-            System.Array.Copy(H, 32, this.m_IV, 0, 16);
             this.m_PaddingMode = (System.Security.Cryptography.PaddingMode)inPaddingCode;
         }
 
@@ -35,7 +32,12 @@ namespace lorrevia.com.Bridge.Common
             using (var aes = System.Security.Cryptography.Aes.Create())
             {
                 aes.Key = this.m_Key;
-                return aes.EncryptCbc(inBytes, this.m_IV, this.m_PaddingMode);
+                byte[] IV = System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
+                byte[] E = aes.EncryptCbc(inBytes, IV, this.m_PaddingMode);
+                byte[] B = new byte[16 + E.Length];
+                System.Array.Copy(IV, 0, B, 0, 16);
+                System.Array.Copy(E, 0, B, 16, E.Length);
+                return B;
             }
         }
         public byte[] Decode(byte[] inBytes)
@@ -43,7 +45,7 @@ namespace lorrevia.com.Bridge.Common
             using (var aes = System.Security.Cryptography.Aes.Create())
             {
                 aes.Key = this.m_Key;
-                return aes.DecryptCbc(inBytes, this.m_IV, this.m_PaddingMode);
+                return aes.DecryptCbc(inBytes[16..], inBytes[..16], this.m_PaddingMode);
             }
         }
     }

@@ -75,8 +75,8 @@ namespace lorrevia.com.DTS.Common.Tests
         }
 
         [Theory]
-        [InlineData(false, 48)]
-        [InlineData(true, 16)]
+        [InlineData(false, 64)]
+        [InlineData(true, 32)]
         public void EncodeDecode_GivesBackEachPieceWithKeyReadBack(bool inServerSideEncode, int inLastEncodedLength)
         {
             var kf = new KeyFile(KeyFileTypeCode.DataFile, 100, 30);
@@ -92,7 +92,8 @@ namespace lorrevia.com.DTS.Common.Tests
             {
                 byte[] piece = upload[(int)rec.PiecePosition..(int)(rec.PiecePosition + rec.PieceLength)];
                 E = rec.Encode(piece);
-                Assert.NotEqual(piece, E[..rec.PieceLength]);
+                Assert.NotEqual(piece, E[16..(16 + rec.PieceLength)]);
+                Assert.NotEqual(E, rec.Encode(piece));
                 Assert.Equal(piece, back.KeyRecs[rec.PieceNumber].Decode(E));
             }
             Assert.Equal(inLastEncodedLength, E.Length);
