@@ -20,16 +20,16 @@ namespace lorrevia.com.DTS.Common.Tests
             return P;
         }
 
-        //*** ジョブ ***
+        //*** 保存・読込・文字列・暗号化 ***
 
         [Fact]
         public void SaveKeyFile_WritesHeaderAndOneRecordPerPiece()
         {
             byte[] B = System.IO.File.ReadAllBytes(this.doSave(100, 30));
 
-            Assert.Equal(40 + 4 * 32, B.Length);
+            Assert.Equal(KeyHead.RecLength + 4 * KeyRec.RecLength, B.Length);
             Assert.Equal("Bridge KeyFile010000", System.Text.Encoding.UTF8.GetString(B, 0, 20));
-            Assert.Equal(new byte[] { 0, 0, 0, 100, 0, 0, 0, 0, 0, 0, 0, 100, 0, 0, 0, 30, 0, 0, 0, 4 }, B[20..40]);
+            Assert.Equal(new byte[] { 0, 0, 0, 100, 0, 0, 0, 0, 0, 0, 0, 100, 0, 0, 0, 30, 0, 0, 0, 4 }, B[20..KeyHead.RecLength]);
         }
 
         [Fact]
@@ -40,7 +40,7 @@ namespace lorrevia.com.DTS.Common.Tests
             using (r)
             {
                 Assert.Equal(P, r.FilePath);
-                Assert.Equal(168, r.FileLength);
+                Assert.Equal(KeyHead.RecLength + 4 * KeyRec.RecLength, r.FileLength);
                 Assert.Equal(KeyFileTypeCode.DataFile, r.KeyHead.KeyFileType);
                 for (int i = 0; i < 4; i++)
                 {
@@ -54,7 +54,7 @@ namespace lorrevia.com.DTS.Common.Tests
             }
             Assert.Throws<System.ObjectDisposedException>(() => r.FileLength);
 
-            System.IO.File.WriteAllBytes(P, new byte[39]);
+            System.IO.File.WriteAllBytes(P, new byte[KeyHead.RecLength - 1]);
             Assert.Throws<InvalidKeyFileException>(() => new KeyFileReader(P));
         }
 
@@ -71,7 +71,7 @@ namespace lorrevia.com.DTS.Common.Tests
             Assert.Equal(10, back.KeyRecs[3].PieceLength);
 
             Assert.Throws<InvalidKeyFileException>(() => new KeyFile(System.Convert.ToBase64String(kf.Binary[..^1])));
-            Assert.Throws<InvalidKeyFileException>(() => new KeyFile(System.Convert.ToBase64String(kf.Binary[..39])));
+            Assert.Throws<InvalidKeyFileException>(() => new KeyFile(System.Convert.ToBase64String(kf.Binary[..(KeyHead.RecLength - 1)])));
         }
 
         [Theory]
